@@ -434,12 +434,14 @@ namespace ExportServer
 			// The list always holds exactly 10,000 rows, one per address, and row index equals
 			// address; GetStruct, the Down button's 9999 limit and the tag placement below all
 			// rely on this fixed size and order.
+            listViewTag.BeginUpdate();
 			for(int i=0; i<10000; i++)
 			{
                 item = new ListViewItem(i.ToString());
 				item.SubItems.Add("");
                 listViewTag.Items.Add(item);
 			}
+            listViewTag.EndUpdate();
             // Preselects address 0 so Modify, Clear, Up and Down have a row to act on straight
             // after loading.
             listViewTag.Items[0].Selected = true;
