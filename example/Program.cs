@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace ExportServer
@@ -12,6 +13,11 @@ namespace ExportServer
         [STAThread]
         static void Main()
         {
+            DriverItem driver = new DriverItem();
+            driver.name = "Stub";
+            driver.filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StubDriver.dll");
+            ExternData.driverList.Add(driver);
+
             ClassServer server = new ClassServer();
             server.port = 5020;
             server.protocol = "Stub";

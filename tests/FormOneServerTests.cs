@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -41,7 +42,7 @@ namespace Tests
             {
                 DriverItem driver = new DriverItem();
                 driver.name = name;
-                driver.filename = "/nowhere/" + name + ".dll";
+                driver.filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name == "Alpha" ? "StubDriver.dll" : "Beta.dll");
                 ExternData.driverList.Add(driver);
             }
             FormOneServer form = new FormOneServer();
@@ -153,6 +154,33 @@ namespace Tests
                 Click(f, "buttonCancel");
             })));
             Assert.Equal(new[] { "0=Tank1.Level", "9999=Pump1.Run" }, Tags(form.GetStruct()));
+        }
+
+        [Fact]
+        public void ProtocolOptionIsEditedByTheChosenDriver()
+        {
+            FormOneServer form = Open(Server(""));
+            Show(form,
+                (Title, f => Click(f, "buttonProtocolOption")),
+                ("Protocol Select", m => m.Close()),
+                (Title, f => { Find<ComboBox>(f, "comboBoxProtocol").Text = "Gamma"; Click(f, "buttonProtocolOption"); }),
+                ("Protocol name error", m => m.Close()),
+                (Title, f =>
+                {
+                    Find<ComboBox>(f, "comboBoxProtocol").Text = "Alpha";
+                    Find<TextBox>(f, "textBoxProtocolOption").Text = "unit=1";
+                    Click(f, "buttonProtocolOption");
+                }),
+                ("Protocol Option", d =>
+                {
+                    Assert.Equal("unit=1", Find<TextBox>(d, "textBoxOption").Text);
+                    Find<TextBox>(d, "textBoxOption").Text = "unit=2";
+                    Click(d, "buttonOK");
+                }),
+                (Title, f => Click(f, "buttonProtocolOption")),
+                ("Protocol Option", d => { Find<TextBox>(d, "textBoxOption").Text = "unit=3"; Click(d, "buttonCancel"); }),
+                (Title, f => Click(f, "buttonOK")));
+            Assert.Equal("unit=2", form.GetStruct().protocol_option);
         }
 
         [Fact]
