@@ -64,7 +64,7 @@ namespace Tests
             timer.Interval = 50;
             timer.Tick += delegate
             {
-                if (++ticks > 300) { error = error ?? new TimeoutException("no window '" + steps[next].title + "' in " + string.Join("/", Application.OpenForms.Cast<Form>().Select(f => f.Text + f.Visible))); CloseAll(); return; }
+                if (++ticks > 300) { error = error ?? new TimeoutException("no window '" + steps[next].title + "'"); CloseAll(); return; }
                 Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
                 if (next == steps.Length || top == null || top.Text != steps[next].title) return;
                 Action<Form> act = steps[next++].act;
