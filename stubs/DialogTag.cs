@@ -2,7 +2,6 @@
 // tags.csv in the program's folder, one tag a line as type,name,description with type AI, AO,
 // DI, DO or ST; with no file there are no tags. Only the members that the server dialog calls.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -16,7 +15,6 @@ namespace DialogTag
         public CheckBox checkBoxMultiSelect = new CheckBox();
         public ListView m_list = new ListView();
         public string sTag = "";
-        List<string[]> tags = new List<string[]>();
 
         public FormSelectTag()
         {
@@ -60,9 +58,7 @@ namespace DialogTag
             {
                 string[] t = line.Split(new char[] { ',' }, 3);
                 if (t.Length < 2 || !IsOffered(t[0].Trim())) continue;
-                string[] tag = { t[1].Trim(), t[0].Trim(), t.Length > 2 ? t[2].Trim() : "" };
-                tags.Add(tag);
-                m_list.Items.Add(new ListViewItem(tag));
+                m_list.Items.Add(new ListViewItem(new string[] { t[1].Trim(), t[0].Trim(), t.Length > 2 ? t[2].Trim() : "" }));
             }
             base.OnLoad(e);
         }
@@ -90,8 +86,8 @@ namespace DialogTag
         /// <summary>The tag's name as the tag file holds it.</summary>
         public string GetFullTagName(string name)
         {
-            foreach (string[] tag in tags)
-                if (string.Compare(tag[0], name, true) == 0) return tag[0];
+            foreach (ListViewItem tag in m_list.Items)
+                if (string.Compare(tag.Text, name, true) == 0) return tag.Text;
             return name;
         }
     }
