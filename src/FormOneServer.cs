@@ -515,8 +515,9 @@ namespace ExportServer
             dlg.checkBoxMultiSelect.Checked = bTagMultiSelection;
 			if(dlg.ShowDialog(this) == DialogResult.OK)
 			{
-				// Reads the selection after the tag dialog closes; this assumes a row is still
-				// selected, which the check above only enforces when the tag file is unchanged.
+				// Reads the selection after the tag dialog closes; the check above lets the dialog
+				// open with no row selected when the tag file has changed, and then no row is filled.
+				if(listViewTag.SelectedItems.Count == 0) return;
 				int iBasePos = listViewTag.SelectedItems[0].Index;
                 // Multi-selection fills consecutive rows starting at the selected one; it is
                 // skipped when the selected row is the last, where only one row could be filled

@@ -206,6 +206,15 @@ namespace Tests
                     Assert.False(((FormSelectTag)p).checkBoxMultiSelect.Checked);
                     Pick(p, false, 1);
                 }),
+                (Title, f =>
+                {
+                    Assert.Equal("Tank1.Temp", Tag(f, 5));
+                    Rows(f).SelectedItems.Clear();
+                    string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tags.csv");
+                    File.SetLastWriteTimeUtc(file, File.GetLastWriteTimeUtc(file).AddSeconds(1));
+                    Click(f, "buttonTagModify");
+                }),
+                (Picker, p => Pick(p, false, 0)),
                 (Title, f => { Assert.Equal("Tank1.Temp", Tag(f, 5)); Click(f, "buttonCancel"); }));
         }
 
