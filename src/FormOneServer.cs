@@ -391,26 +391,22 @@ namespace ExportServer
                 {
                     // Loads the driver assembly from the file path registered for the chosen
                     // protocol and searches it for a type named ClassExportGate2 by short name.
-                    System.Reflection.Assembly a = System.Reflection.Assembly.LoadFile(item.filename);
-                    System.Type[] _t = a.GetTypes();
-                    foreach(System.Type _tp in _t)
+                    System.Reflection.Assembly assembly = System.Reflection.Assembly.LoadFile(item.filename);
+                    foreach(System.Type type in assembly.GetTypes())
                     {
-                        string xx = _tp.Name.ToString();
-                        if(xx == "ClassExportGate2")
+                        if(type.Name == "ClassExportGate2")
                         {
-                            object aa = a.CreateInstance(_tp.FullName);
+                            object gate = assembly.CreateInstance(type.FullName);
                             // ProtocolOption takes the current option string in a one-element
                             // argument array; a by-ref parameter writes its new value back into
                             // that array, read only when the call returns 1.
-                            System.Reflection.MethodInfo m1 = _tp.GetMethod("ProtocolOption");
-                            if(m1 == null) return;
-                            object[] x = new object[1];
-                            string y = textBoxProtocolOption.Text;
-                            x[0] = y;
-                            int zz = (int)m1.Invoke(aa, x);
-                            if(zz == 1)
+                            System.Reflection.MethodInfo protocolOption = type.GetMethod("ProtocolOption");
+                            if(protocolOption == null) return;
+                            object[] args = new object[1];
+                            args[0] = textBoxProtocolOption.Text;
+                            if((int)protocolOption.Invoke(gate, args) == 1)
                             {
-                                textBoxProtocolOption.Text = (string)x[0];
+                                textBoxProtocolOption.Text = (string)args[0];
                             }
                             return;
                         }
@@ -461,7 +457,7 @@ namespace ExportServer
             }
             // The timeout control accepts 5 to 3600, so a stored value outside that range makes
             // the assignment throw.
-            numericUpDownDisconnectTimeoutOnNoSignal.Value = (decimal)server.nDisconnectTimeOutOnNoSignal;
+            numericUpDownDisconnectTimeoutOnNoSignal.Value = server.nDisconnectTimeOutOnNoSignal;
             checkBoxTestValue.Checked = server.bUseTestValue;
             checkBoxStatusTag.Checked = server.bUseStatusTag;
             // Set directly because assigning Checked raises CheckedChanged only when the value
@@ -530,9 +526,7 @@ namespace ExportServer
                         // rows 9998 and 9999 are filled and the third tag is dropped.
                         if (iBasePos + i >= listViewTag.Items.Count) break;
                         ListViewItem tmpItem = dlg.m_list.SelectedItems[i];
-                        String sGetString = dlg.GetFullTagName(tmpItem.SubItems[0].Text);
-
-                        listViewTag.Items[iBasePos + i].SubItems[1].Text = sGetString;
+                        listViewTag.Items[iBasePos + i].SubItems[1].Text = dlg.GetFullTagName(tmpItem.SubItems[0].Text);
                     }
                 }
                 else
